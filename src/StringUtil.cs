@@ -1,0 +1,10 @@
+namespace ValdaRex.Web.UI
+{
+    public static class StringUtil
+    {
+        public static bool IsNullOrEmpty(string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+    }
+}
