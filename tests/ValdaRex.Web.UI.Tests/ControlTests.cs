@@ -65,6 +65,19 @@ namespace ValdaRex.Web.UI.Tests
         }
 
         [Fact]
+        public void RibbonStaysOpenUnlessMinimized()
+        {
+            ApplicationBar bar = OnPage(new ApplicationBar());
+            bar.RibbonOpen = false;
+            Assert.True(bar.RibbonOpen);
+
+            bar.MinimizeRibbon = true;
+            bar.RibbonOpen = true;
+            bar.RibbonOpen = false;
+            Assert.False(bar.RibbonOpen);
+        }
+
+        [Fact]
         public void DeserializeThrowsOnABadEnabledValue()
         {
             XmlDocument document = new XmlDocument();

@@ -97,7 +97,7 @@ namespace ValdaRex.Web.UI.Tests
             string viewState = Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
             Assert.DoesNotContain("Report1", Encoding.UTF8.GetString(Convert.FromBase64String(viewState)));
 
-            string collapsed = SharedState(page, "Clipboard").Replace("Expanded=True", "Expanded=False");
+            string collapsed = "Unknown=1&" + SharedState(page, "Clipboard").Replace("Expanded=True", "Expanded=False");
             string posted = _site.Post("Default.aspx", page, "Clipboard$SharedState", collapsed);
             Assert.Equal(appBar, SharedState(posted, "AppBar"));
             Assert.Contains("display:block", Tag(posted, "Clipboard_C"));
