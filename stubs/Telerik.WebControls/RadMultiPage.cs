@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 
 namespace Telerik.WebControls
 {
-    [ParseChildren(false), PersistChildren(true)]
+    [ParseChildren(false)]
     public class RadMultiPage : WebControl
     {
         /// <summary>

@@ -10,7 +10,7 @@ namespace Telerik.WebControls
     /// <summary>
     /// Renders its tab texts, the selected one marked with the class "selected".
     /// </summary>
-    [ParseChildren(true), PersistChildren(false)]
+    [ParseChildren(true)]
     public class RadTabStrip : WebControl
     {
         private TabCollection _tabs = new TabCollection();
