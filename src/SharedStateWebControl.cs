@@ -115,14 +115,14 @@ namespace ValdaRex.Web.UI
             float fSize = Convert.ToSingle(font.Size + 2);
 
             //use the default font name if not specified
-            System.Drawing.Font f = new System.Drawing.Font(font.Name, fSize);
+            using (System.Drawing.Font f = new System.Drawing.Font(font.Name, fSize))
             // A small bitmap is only needed to obtain a Graphics object; the result does not
             // depend on its size.
-            Bitmap image = new Bitmap(8, 8);
-            Graphics g = Graphics.FromImage(image);
-
-            ret = g.MeasureString(text, f);
-            g.Dispose();
+            using (Bitmap image = new Bitmap(8, 8))
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                ret = g.MeasureString(text, f);
+            }
 
             return ret.ToSize();
         }
@@ -232,8 +232,8 @@ namespace ValdaRex.Web.UI
             }
 
             // Default member name is the ID with a lowercased first letter and an underscore, e.g.
-            // "AppBar" becomes "_appBar"; this throws if ID is null or empty.
-            if (_clientMemberName == string.Empty)
+            // "AppBar" becomes "_appBar"; a control without an ID gets none.
+            if (_clientMemberName == string.Empty && !StringUtil.IsNullOrEmpty(ID))
                 ClientMemberName = "_" + Char.ToLower(ID[0]) + ID.Substring(1);
         }
 

@@ -345,6 +345,11 @@ namespace ValdaRex.Web.UI.Office2007
 
                 if ((!StringUtil.IsNullOrEmpty(customScript)) || (!StringUtil.IsNullOrEmpty(postBack)))
                 {
+                    // Client code without a closing semicolon gets one, so the post back call
+                    // after it stays a statement of its own.
+                    if (!StringUtil.IsNullOrEmpty(customScript) && !StringUtil.IsNullOrEmpty(postBack) && !customScript.TrimEnd().EndsWith(";"))
+                        customScript += ";";
+
                     string clientClick = customScript + postBack;
                     customize.Attributes.Add("onclick", clientClick);
                 }
@@ -385,7 +390,8 @@ namespace ValdaRex.Web.UI.Office2007
                 RadTabStrip radTabStrip = finder.FindRibbonTabStrip();
                 if (radTabStrip != null)
                 {
-                    SharedState["RibbonMultiPageViewID"].Value = radTabStrip.MultiPage.ClientID;
+                    if (radTabStrip.MultiPage != null)
+                        SharedState["RibbonMultiPageViewID"].Value = radTabStrip.MultiPage.ClientID;
                     // Remembers the selected tab on every save, while one is selected, so it can
                     // be restored after minimizing.
                     if (radTabStrip.SelectedIndex != -1)

@@ -501,7 +501,12 @@ namespace ValdaRex.Web.UI.Office2007
                 if (!StringUtil.IsNullOrEmpty(functCode) || !StringUtil.IsNullOrEmpty(postBack))
                 {
                     // Client code is placed directly before the post back call, so it runs first;
-                    // a return statement in it keeps the post back from running.
+                    // a return statement in it keeps the post back from running. Client code
+                    // without a closing semicolon gets one, so the post back call stays a statement
+                    // of its own.
+                    if (!StringUtil.IsNullOrEmpty(functCode) && !StringUtil.IsNullOrEmpty(postBack) && !functCode.TrimEnd().EndsWith(";"))
+                        functCode += ";";
+
                     string script = functCode + postBack;
 
                     eDlButton.Attributes.Add("onclick", script);

@@ -62,7 +62,9 @@ namespace ValdaRex.Web.UI.Tests
             string customize = HttpUtility.HtmlDecode(Tag(page, "AppBar_Customize"));
             Assert.Contains("title=\"Customize Quick Access Toolbar\"", customize);
             Assert.Contains("onclick=\"showCustomizeMenu();__doPostBack('AppBar','')\"", customize);
-            Assert.Equal("", Tag(_site.Get("Cases.aspx"), "Bar_Customize"));
+            string cases = _site.Get("Cases.aspx");
+            Assert.Equal("", Tag(cases, "Bar_Customize"));
+            Assert.Contains("onclick=\"showCustomizeMenu();__doPostBack('TabBar','')\"", HttpUtility.HtmlDecode(Tag(cases, "TabBar_Customize")));
 
             Assert.Equal("Customize clicked", Content(_site.Post("Default.aspx", page, "__EVENTTARGET", "AppBar"), "Status", "span"));
         }
@@ -103,7 +105,10 @@ namespace ValdaRex.Web.UI.Tests
             Assert.Contains("display:block", Tag(posted, "Clipboard_C"));
             Assert.Contains("display:none", Tag(posted, "Clipboard_E"));
 
-            Assert.DoesNotContain("Bar$SharedState", _site.Get("Cases.aspx"));
+            string cases = _site.Get("Cases.aspx");
+            Assert.DoesNotContain("\"Bar$SharedState", cases);
+            Assert.Contains("RibbonMultiPageViewID=&", SharedState(cases, "TabBar"));
+            Assert.Matches("name=\"ctl\\d+\\$SharedState\"", cases);
         }
 
         [Fact]
@@ -137,6 +142,8 @@ namespace ValdaRex.Web.UI.Tests
             Assert.Contains("title=\"Show the clipboard\"", launcher);
             Assert.Contains("onclick=\"showClipboard();__doPostBack('Clipboard','')\"", launcher);
             Assert.Equal("", Tag(page, "Font_EDialogLauncher"));
+            string casesLauncher = HttpUtility.HtmlDecode(Tag(_site.Get("Cases.aspx"), "LeftGroup_EDialogLauncher"));
+            Assert.Contains("onclick=\"showClipboard();__doPostBack('LeftGroup','')\"", casesLauncher);
 
             string posted = _site.Post("Default.aspx", page, "__EVENTTARGET", "Clipboard");
             Assert.Equal("Clipboard dialog launcher clicked", Content(posted, "Status", "span"));

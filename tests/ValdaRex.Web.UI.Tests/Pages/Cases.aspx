@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="ValdaRex.Web.UI.WebPage" %>
+<%@ Register TagPrefix="vr" Namespace="ValdaRex.Web.UI" Assembly="ValdaRex.Web.UI" %>
 <script runat="server">
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -12,8 +13,12 @@
     <%-- Cases the example site does not hold. --%>
     <form id="Form" runat="server">
         <ribbon:ApplicationBar ID="Bar" runat="server" ApplicationName="Editor" EnableSharedState="false" />
-        <ribbon:RibbonGroup ID="LeftGroup" runat="server" DropDownMenuAlignment="Left" />
+        <ribbon:ApplicationBar ID="TabBar" runat="server" CustomizeMenuID="Tabs" OnClientCustomizeClick="showCustomizeMenu()" AutoPostBack="true" />
+        <telerik:RadTabStrip ID="Tabs" runat="server" />
+        <ribbon:RibbonGroup ID="LeftGroup" runat="server" DropDownMenuAlignment="Left" ShowDialogLauncher="true"
+            OnClientDialogLauncherClick="showClipboard()" AutoPostBack="true" />
         <ribbon:RibbonGroup ID="RightGroup" runat="server" DropDownMenuAlignment="Right" />
+        <vr:SharedStateWebControl runat="server" />
     </form>
 </body>
 </html>
