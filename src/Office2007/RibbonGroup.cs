@@ -501,9 +501,9 @@ namespace ValdaRex.Web.UI.Office2007
                 if (!StringUtil.IsNullOrEmpty(functCode) || !StringUtil.IsNullOrEmpty(postBack))
                 {
                     // Client code is placed directly before the post back call, so it runs first;
-                    // a return statement in it keeps the post back from running. Client code
-                    // without a closing semicolon gets one, so the post back call stays a statement
-                    // of its own.
+                    // a return statement in it keeps the post back from running.
+                    // Client code without a closing semicolon gets one, so the post back call
+                    // after it stays a statement of its own.
                     if (!StringUtil.IsNullOrEmpty(functCode) && !StringUtil.IsNullOrEmpty(postBack) && !functCode.TrimEnd().EndsWith(";"))
                         functCode += ";";
 
