@@ -556,15 +556,15 @@ namespace ValdaRex.Web.UI.Office2007
 
                 if (this.DesignMode)
                 {
-                    TableCell placeHolder1 = this.FindControl("EPlaceHolder") as TableCell;
+                    TableCell placeHolder = this.FindControl("EPlaceHolder") as TableCell;
 
-                    placeHolder1.Style.Add("width", w.ToString() + "px");
+                    placeHolder.Style.Add("width", w.ToString() + "px");
                 }
                 else 
                 {
-                    HtmlGenericControl item1 = this.FindControl("EItem") as HtmlGenericControl;
+                    HtmlGenericControl eItem = this.FindControl("EItem") as HtmlGenericControl;
 
-                    item1.Style.Add("width", w.ToString() + "px");
+                    eItem.Style.Add("width", w.ToString() + "px");
                 }
             }
 
@@ -572,11 +572,11 @@ namespace ValdaRex.Web.UI.Office2007
             // 0.
             if (!this.DesignMode)
             {
-                HtmlGenericControl container1 = this.FindControl("C") as HtmlGenericControl;
-                HtmlGenericControl item1 = this.FindControl("CItem") as HtmlGenericControl;
+                HtmlGenericControl cContainer = this.FindControl("C") as HtmlGenericControl;
+                HtmlGenericControl cItem = this.FindControl("CItem") as HtmlGenericControl;
 
-                container1.Style.Add("width", this.CollapsedWidth.ToString() + "px");
-                item1.Style.Add("width", (this.CollapsedWidth - 4).ToString() + "px");
+                cContainer.Style.Add("width", this.CollapsedWidth.ToString() + "px");
+                cItem.Style.Add("width", (this.CollapsedWidth - 4).ToString() + "px");
             }
         }
 
@@ -586,15 +586,15 @@ namespace ValdaRex.Web.UI.Office2007
         /// </summary>
         protected virtual void SetText()
         {
-            HtmlGenericControl cText = this.FindControl("EText") as HtmlGenericControl;
-
-            if (cText != null)
-                cText.InnerText = this.Text;
-
-            HtmlGenericControl eText = this.FindControl("CText") as HtmlGenericControl;
+            HtmlGenericControl eText = this.FindControl("EText") as HtmlGenericControl;
 
             if (eText != null)
                 eText.InnerText = this.Text;
+
+            HtmlGenericControl cText = this.FindControl("CText") as HtmlGenericControl;
+
+            if (cText != null)
+                cText.InnerText = this.Text;
         }
 
         /// <summary>
