@@ -362,9 +362,6 @@ namespace ValdaRex.Web.UI.Office2007
             base.RegisterClientMemberScript(writer);
 
             // Attach client script to close ribbon properly after click
-            RibbonControlFinder finder = new RibbonControlFinder(Page);
-            RadTabStrip radTabStrip = finder.FindRibbonTabStrip();
-
             // Run as a startup script so the client member created during render exists before the
             // handler is attached.
             string script = ClientMemberName + ".attachTabStripEventHandler();";
