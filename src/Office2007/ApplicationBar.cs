@@ -60,11 +60,7 @@ namespace ValdaRex.Web.UI.Office2007
         Description("Specifies the name of the application. The title is displayed in the format ApplicationName - DocumentName.")]
         public string ApplicationName
         {
-            get
-            {
-                string value = Convert.ToString(SharedState["ApplicationName"].Value);
-                return value;
-            }
+            get { return Convert.ToString(SharedState["ApplicationName"].Value); }
             set { SharedState["ApplicationName"].Value = value; }
         }
 
@@ -72,11 +68,7 @@ namespace ValdaRex.Web.UI.Office2007
         Description("Specifies the name of the document. The title is displayed in the format ApplicationName - DocumentName.")]
         public string DocumentName
         {
-            get
-            {
-                string value = Convert.ToString(SharedState["DocumentName"].Value);
-                return value;
-            }
+            get { return Convert.ToString(SharedState["DocumentName"].Value); }
             set { SharedState["DocumentName"].Value = value; }
         }
 
@@ -124,11 +116,7 @@ namespace ValdaRex.Web.UI.Office2007
         Description("Specifies whether the ribbon is minimized.")]
         public virtual bool MinimizeRibbon
         {
-            get
-            {
-                bool value = Convert.ToBoolean(SharedState["MinimizeRibbon"].Value);
-                return value;
-            }
+            get { return Convert.ToBoolean(SharedState["MinimizeRibbon"].Value); }
             set
             {
                 // The comparison is made before storing, and the follow-up steps run only on a
@@ -161,11 +149,7 @@ namespace ValdaRex.Web.UI.Office2007
         [Browsable(false), DefaultValue(false)]
         public virtual bool RibbonOpen
         {
-            get
-            {
-                bool value = Convert.ToBoolean(SharedState["RibbonOpen"].Value);
-                return value;
-            }
+            get { return Convert.ToBoolean(SharedState["RibbonOpen"].Value); }
             set
             {
                 // While not minimized the ribbon counts as always open, so false is only kept when
@@ -226,11 +210,7 @@ namespace ValdaRex.Web.UI.Office2007
         /// </summary>
         protected virtual int OriginallySelectedTabIndex
         {
-            get
-            {
-                int value = Convert.ToInt32(SharedState["OriginallySelectedTabIndex"].Value);
-                return value;
-            }
+            get { return Convert.ToInt32(SharedState["OriginallySelectedTabIndex"].Value); }
             set { SharedState["OriginallySelectedTabIndex"].Value = value; }
         }
 

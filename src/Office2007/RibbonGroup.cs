@@ -97,9 +97,7 @@ namespace ValdaRex.Web.UI.Office2007
         {
             get
             {
-                string result = Convert.ToString(this.SharedState["Text"].Value);
-
-                return result;
+                return Convert.ToString(this.SharedState["Text"].Value);
             }
             set
             {
@@ -152,9 +150,7 @@ namespace ValdaRex.Web.UI.Office2007
         {
             get
             {
-                int result = Convert.ToInt32(this.SharedState["ExpandedWidth"].Value);
-
-                return result;
+                return Convert.ToInt32(this.SharedState["ExpandedWidth"].Value);
             }
             set
             {
@@ -205,9 +201,7 @@ namespace ValdaRex.Web.UI.Office2007
         {
             get
             {
-                int result = Convert.ToInt32(this.SharedState["CollapsedWidth"].Value);
-
-                return result;
+                return Convert.ToInt32(this.SharedState["CollapsedWidth"].Value);
             }
             set
             {
@@ -286,9 +280,7 @@ namespace ValdaRex.Web.UI.Office2007
         {
             get
             {
-                bool result = Convert.ToBoolean(this.SharedState["Expanded"].Value);
-
-                return result;
+                return Convert.ToBoolean(this.SharedState["Expanded"].Value);
             }
         }
 
@@ -296,9 +288,7 @@ namespace ValdaRex.Web.UI.Office2007
         {
             get
             {
-                bool result = Convert.ToBoolean(this.SharedState["Open"].Value);
-
-                return result;
+                return Convert.ToBoolean(this.SharedState["Open"].Value);
             }
         }
 
