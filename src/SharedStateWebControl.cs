@@ -112,10 +112,10 @@ namespace ValdaRex.Web.UI
             SizeF ret = new SizeF();
             // Measures at two points above the control's font size as a margin, e.g. a 10pt font
             // is measured at 12pt.
-            float fSize = Convert.ToSingle(font.Size + 2);
+            float fSize = font.Size + 2;
 
             //use the default font name if not specified
-            using (System.Drawing.Font f = new System.Drawing.Font(font.Name, fSize))
+            using (Font f = new Font(font.Name, fSize))
             // A small bitmap is only needed to obtain a Graphics object; the result does not
             // depend on its size.
             using (Bitmap image = new Bitmap(8, 8))
@@ -196,13 +196,13 @@ namespace ValdaRex.Web.UI
 
                 for (int i = 0; i < wrapCharIndex.Count; i++)
                 {
-                    string string1 = (string.Empty + text.Substring(0, (int)wrapCharIndex[i])).Trim();
+                    string string1 = text.Substring(0, (int)wrapCharIndex[i]).Trim();
 
                     //the tabstrip wraps words, we don't break them so we don't use the index number here
                     //so, normal mode: "This text wraps", strings: "This text" "wraps"
                     //but when we don't have appropriate wrap characters like an &: 
                     //"&Rendered" strings: "R" "endered"
-                    string string2 = (string.Empty + text.Substring((int)wrapCharIndex[i])).Trim();
+                    string string2 = text.Substring((int)wrapCharIndex[i]).Trim();
 
                     string combinedString = string1 + Environment.NewLine + string2;
                     strings.Add(combinedString);
